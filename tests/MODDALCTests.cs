@@ -1,11 +1,13 @@
 using System;
 using System.Data;
+using System.Diagnostics;
+using System.IO;
 using Xunit;
 
 namespace URLRewriter.Tests
 {
 	/// <summary>
-	/// MODDALC's calls, against the SQL Server stand-in on this machine.
+	/// MODDALC's calls and the example site, against the SQL Server stand-in on this machine.
 	/// </summary>
 	public class MODDALCTests
 	{
@@ -49,6 +51,19 @@ namespace URLRewriter.Tests
 		{
 			Assert.Null(dal.InsertURL(null, lookfor, true, DateTime.Now));
 			Assert.Empty(Rules("sendto", lookfor));
+		}
+
+		[Fact]
+		public void ExampleListsEnabledRulesOnly()
+		{
+			dal.InsertURL(lookfor + "/off", "~/off.aspx", false, DateTime.Now);
+			ProcessStartInfo host = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
+				"../../../../example/bin/Host.exe") + " \"lookfor=" + lookfor + "/on&sendto=~/on.aspx\"");
+			host.UseShellExecute = false;
+			host.RedirectStandardOutput = true;
+			string page = Process.Start(host).StandardOutput.ReadToEnd();
+			Assert.Contains(lookfor + "/on -> ~/on.aspx\n", page);
+			Assert.DoesNotContain(lookfor + "/off", page);
 		}
 	}
 }
