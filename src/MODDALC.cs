@@ -46,7 +46,6 @@ namespace URLRewriter
 		public DataSet InsertURL(String Lookfor, String Sendto, Boolean Enabled, DateTime Datecreated)
 		{
 			SqlCommand cmdSP = new SqlCommand();
-			SqlCommandBuilder objCBSP = new SqlCommandBuilder();
 
 			// OpenDB sits outside the try, so a failed open throws to the caller rather than
 			// returning null.
@@ -88,7 +87,6 @@ namespace URLRewriter
 		public DataSet GetAllSettings()
 		{
 			SqlCommand cmdSP = new SqlCommand();
-			SqlCommandBuilder objCBSP = new SqlCommandBuilder();
 
 			this.OpenDB();
 
@@ -123,7 +121,6 @@ namespace URLRewriter
 		public DataSet GetOneURL(double MODID)
 		{
 			SqlCommand cmdSP = new SqlCommand();
-			SqlCommandBuilder objCBSP = new SqlCommandBuilder();
 
 			this.OpenDB();
 
@@ -156,7 +153,6 @@ namespace URLRewriter
 		public DataSet UpdateURL(Double Modid, String Lookfor, String Sendto, Boolean Enabled, DateTime Datecreated)
 		{
 			SqlCommand cmdSP = new SqlCommand();
-			SqlCommandBuilder objCBSP = new SqlCommandBuilder();
 
 			this.OpenDB();
 
