@@ -1,4 +1,3 @@
-using URLRewriter.Config;
 using System.Web;
 
 namespace URLRewriter.Config
